@@ -293,7 +293,7 @@ namespace Sage.UI.AppShell
 
                 //Now select the PolicyInfo section of the policy element, and initialize this
                 //policy from it.
-                XmlNode policyNode = node.SelectSingleNode("//PolicyInfo");
+                XmlNode policyNode = node.SelectSingleNode("child::" + BaseTask.POLICY_INFO_ELEMENT);
                 if (policyNode != null)
                 {
                     //Initialize the policy

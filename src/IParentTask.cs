@@ -1,0 +1,8 @@
+namespace Sage.UI.AppShell
+{
+    public interface IParentTask
+    {
+        ITask Task { get; }
+        ITaskElements SubTasks { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Sage.UI.AppShell
+{
+    public interface ITask : ITaskElement, IListableTaskElement
+    {
+        event EventHandler VisibleChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sage.UI.AppShell
+{
+    public interface ITaskFolder : ITaskElement, IListableTaskElement
+    {
+        ITaskElements SubElements { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sage.UI.AppShell
+{
+    public interface ITaskFolderPolicy
+    {
+        bool ValueForFolder { get; }
+    }
+}
