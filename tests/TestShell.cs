@@ -62,11 +62,11 @@ namespace Sage.UI.AppShell.Tests
             return string.Format("<TaskElement Assembly=\"Sage.UI.AppShell\" Type=\"Sage.UI.AppShell.{0}\">{1}</TaskElement>", type, taskInfo);
         }
 
-        /// <summary>A FolderPolicy or TaskPolicy element of a TestPolicy with that Action and value.</summary>
-        public static string Policy(string element, string action, bool value)
+        /// <summary>A FolderPolicy or TaskPolicy element of a TestPolicy with that Action and value; null leaves out its PolicyInfo.</summary>
+        public static string Policy(string element, string action, bool? value)
         {
-            return string.Format("<{0} Assembly=\"Sage.UI.AppShell.Tests\" Type=\"Sage.UI.AppShell.Tests.TestPolicy\" Action=\"{1}\"><PolicyInfo Value=\"{2}\"/></{0}>",
-                element, action, value ? "true" : "false");
+            return string.Format("<{0} Assembly=\"Sage.UI.AppShell.Tests\" Type=\"Sage.UI.AppShell.Tests.TestPolicy\" Action=\"{1}\">{2}</{0}>",
+                element, action, value == null ? "" : string.Format("<PolicyInfo Value=\"{0}\"/>", value == true ? "true" : "false"));
         }
 
         /// <summary>Writes an .acx file as XmlTaskProvider reads it: DES-CBC with its key and IV.</summary>
