@@ -94,7 +94,7 @@ namespace Sage.UI.AppShell
             if (folderName != (string)_appshell.ApplicationInfo.GetPropertyValue("Name"))
             {
                 TaskProviderFolder newFolder = new TaskProviderFolder(folderName, _temporaryTaskElements);
-                ((ITaskElement)newFolder).Initialize(this._appshell);
+                newFolder.Initialize(_appshell);
                 _taskElements.Add(newFolder);
             }
             else
@@ -157,7 +157,7 @@ namespace Sage.UI.AppShell
                             taskElement.InitializeFromXml(_appshell, taskInfoNode.OuterXml);
 
                             ITaskFolder folderRefernce = taskElement as ITaskFolder;
-                            if (folderRefernce == null ||(((IListableTaskElement)folderRefernce).Visible))
+                            if (folderRefernce == null || folderRefernce.Visible)
                                 _temporaryTaskElements.Add(taskElement);
                         }
                     }
