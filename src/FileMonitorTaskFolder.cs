@@ -283,7 +283,7 @@ namespace Sage.UI.AppShell
                 //Now process the action attribute.  This is an attribute on the task policy not
                 //in the <TaskInfo> section, therefore we need to do it here after the object
                 //is created.
-                XmlNode actionNode = node.Attributes.GetNamedItem("Action", "");
+                XmlNode actionNode = node.Attributes.GetNamedItem(BaseTask.ACTION_ATTRIBUTE, "");
                 // Action is set before InitializeFromXml, so the policy's initialization can see
                 // it.
                 if (actionNode != null)

@@ -254,7 +254,7 @@ namespace Sage.UI.AppShell
                             string policyAction = DO_SHOW;  // default action
                         
                             // only try to get policy action if this is a policy...
-                            XmlNode policyAttribute = policyElement.Attributes.GetNamedItem(Sage.UI.AppShell.BaseTask.ACTION_ATTRIBUTE);
+                            XmlNode policyAttribute = policyElement.Attributes.GetNamedItem(BaseTask.ACTION_ATTRIBUTE);
                             ITaskPolicy folderPolicy = te as ITaskPolicy;
                             
                             if (policyAttribute != null)
@@ -265,7 +265,7 @@ namespace Sage.UI.AppShell
                             }
 
 
-                            XmlNode policyInfoNode = policyElement.SelectSingleNode("child::" + Sage.UI.AppShell.BaseTask.POLICY_INFO_ELEMENT);
+                            XmlNode policyInfoNode = policyElement.SelectSingleNode("child::" + BaseTask.POLICY_INFO_ELEMENT);
                             if (policyInfoNode != null)
                                 te.InitializeFromXml(_appshell, policyInfoNode.OuterXml);
                             else
