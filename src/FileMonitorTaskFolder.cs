@@ -180,9 +180,9 @@ namespace Sage.UI.AppShell
             FileInfo[] info = _folder.GetFiles();
             // Only the top level is listed here; nested folders become child FileMonitorTaskFolder
             // elements that each list their own level.
-            foreach (FileInfo @file in info)
+            foreach (FileInfo file in info)
             {
-                LoadFile(@file);
+                LoadFile(file);
             }
 
             //Iterate the folders in the folder, and call LoadFolder to add the elements to the folder.

@@ -205,22 +205,22 @@ namespace Sage.UI.AppShell
 
                 //Now iterate all the task elements which are children of this node.
                 XmlNodeList list = element.SelectNodes("child::TaskElement");
-                foreach (XmlNode taskElement in list)
+                foreach (XmlNode taskElementNode in list)
                 {
                     // Now create the object used for this element
-                    ITaskElement taskElementElement = (ITaskElement)TypeFactory.CreateObject(taskElement);
+                    ITaskElement taskElement = (ITaskElement)TypeFactory.CreateObject(taskElementNode);
                     // Elements lacking a TaskInfo child are skipped without an error, as are null
                     // results from the factory.
-                    if (taskElementElement != null)
+                    if (taskElement != null)
                     {
-                        XmlNode taskInfo = taskElement.SelectSingleNode("child::TaskInfo");
+                        XmlNode taskInfo = taskElementNode.SelectSingleNode("child::TaskInfo");
                         if (taskInfo != null)
                         {
                             //Initialize the task from the XML.
-                            taskElementElement.InitializeFromXml(_appshell, taskInfo.OuterXml);
+                            taskElement.InitializeFromXml(_appshell, taskInfo.OuterXml);
 
                             //Add it to our internal list.
-                            _subTaskElements.Add(taskElementElement);
+                            _subTaskElements.Add(taskElement);
                         }
                     }
                 }
