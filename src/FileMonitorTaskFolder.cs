@@ -177,10 +177,9 @@ namespace Sage.UI.AppShell
             }
 
             //Iterate the folder and add files which have extensions mapped in the file map
-            FileInfo[] info = _folder.GetFiles();
             // Only the top level is listed here; nested folders become child FileMonitorTaskFolder
             // elements that each list their own level.
-            foreach (FileInfo file in info)
+            foreach (FileInfo file in _folder.GetFiles())
             {
                 LoadFile(file);
             }
@@ -188,8 +187,7 @@ namespace Sage.UI.AppShell
             //Iterate the folders in the folder, and call LoadFolder to add the elements to the folder.
             if (_includeSubDirectories)
             {
-                DirectoryInfo[] dirInfo = _folder.GetDirectories();
-                foreach (DirectoryInfo subFolderInfo in dirInfo)
+                foreach (DirectoryInfo subFolderInfo in _folder.GetDirectories())
                 {
                     LoadFolder(subFolderInfo);
                 }

@@ -128,9 +128,8 @@ namespace Sage.UI.AppShell
 			//Provide error checking for an empty xml task definition
 			if ((xmlTaskDefinition == null) || (xmlTaskDefinition.Length == 0))
             {
-                string message = Strings.AttemptingToLoadEmptyOrNullXmlTaskDefinition;
                 // Both null and "" are rejected before any XML parsing.
-                throw new ArgumentNullException("xmlTaskDefinition", message);
+                throw new ArgumentNullException("xmlTaskDefinition", Strings.AttemptingToLoadEmptyOrNullXmlTaskDefinition);
             }
 
             //Load this task.
@@ -204,8 +203,7 @@ namespace Sage.UI.AppShell
                 XmlNode element = elementXml.SelectSingleNode("child::SubElements");
 
                 //Now iterate all the task elements which are children of this node.
-                XmlNodeList list = element.SelectNodes("child::TaskElement");
-                foreach (XmlNode taskElementNode in list)
+                foreach (XmlNode taskElementNode in element.SelectNodes("child::TaskElement"))
                 {
                     // Now create the object used for this element
                     ITaskElement taskElement = (ITaskElement)TypeFactory.CreateObject(taskElementNode);

@@ -21,8 +21,7 @@ namespace Sage.UI.AppShell
 
         public int Add(ITaskElement item)
         {
-            int result = this.InnerList.Add(item);
-            return result;
+            return this.InnerList.Add(item);
         }
 
         public void Insert(int index, ITaskElement item)

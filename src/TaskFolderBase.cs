@@ -389,8 +389,7 @@ namespace Sage.UI.AppShell
                 {
                     if (responses.SuccessCount > 1)
                     {
-                        string message = Strings.ReceivedMoreThanOneResponseWithCustomName;
-                        EventLogger.WriteMessage("ShellBaseTask", message, MessageType.Warning);
+                        EventLogger.WriteMessage("ShellBaseTask", Strings.ReceivedMoreThanOneResponseWithCustomName, MessageType.Warning);
                     }
                     if (responses.Successes.Item(0).ReturnParams.Find("CustomName") != null)
                     {

@@ -169,8 +169,7 @@ namespace Sage.UI.AppShell
         {
             byte[] fileBytes = ReadBytes(taskFile);
             fileBytes = Crypto(fileBytes, EncryptionAction.Decrypt);
-            MemoryStream sourceStream = new MemoryStream(fileBytes, 0, fileBytes.Length);
-            return sourceStream;
+            return new MemoryStream(fileBytes, 0, fileBytes.Length);
         }
 
         private static byte[] ReadBytes(string path)
